@@ -41,6 +41,8 @@ namespace ZALTELIO.Utilities.Helper
             if (GPSCache.Get(filePath) != null)
                 return GPSCache.Get(filePath);
 
+            formatA = formatB = formatC = false;
+
             byte[] compareRule_format_A = Encoding.ASCII.GetBytes("freeGPS");
             byte[] compareRule_format_B = Encoding.ASCII.GetBytes("TIO-IM");
             byte[] compareRule_format_C = Encoding.ASCII.GetBytes("ZALTELIO-IX");
@@ -112,7 +114,7 @@ namespace ZALTELIO.Utilities.Helper
 
                     // 讀取DAT檔格式
                     total_sum_gps = byteArrayIndexOf_Long(sqg, FullBoxGPS, 0);
-                    if (total_sum_gps != -1) { total_sum_gps = (i - 528384) + total_sum_gps; i = 0; }
+                    if (total_sum_gps != -1) { total_sum_gps = Math.Max(i - 528384, 0) + total_sum_gps; i = 0; }
                 }
 
                 bReader.BaseStream.Position = total_sum_gps - 4;
@@ -160,7 +162,7 @@ namespace ZALTELIO.Utilities.Helper
 
                     // 讀取DAT檔格式
                     total_sum_gps = byteArrayIndexOf_Long(sqg, FullBoxGPS, 0);
-                    if (total_sum_gps != -1) { total_sum_gps = (i - 528384) + total_sum_gps; i = 0; }
+                    if (total_sum_gps != -1) { total_sum_gps = Math.Max(i - 528384, 0) + total_sum_gps; i = 0; }
                 }
 
                 bReader.BaseStream.Position = total_sum_gps - 4;
