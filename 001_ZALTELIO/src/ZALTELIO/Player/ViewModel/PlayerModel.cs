@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Windows.Media.Imaging;
 using System.IO;
 using ZALTELIO.Utilities.Extension;
+using ZALTELIO.Player.Helpers;
 
 namespace ZALTELIO.Player.ViewModel
 {
