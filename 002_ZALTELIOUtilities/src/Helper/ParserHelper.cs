@@ -14,6 +14,9 @@ namespace ZALTELIO.Utilities.Helper
     {
         public static string GPS_TXT;
 
+        // The geocoding service that IsInChina asks; {0} and {1} take the latitude and longitude.
+        public static string GeocodeUrl = "https://www.google.cn/maps/api/geocode/json?latlng={0},{1}&sensor=false&key=YOUR_GOOGLE_API_KEY";
+
         #region fields
 
         private static bool _hasCheckChina = false;
@@ -264,7 +267,7 @@ namespace ZALTELIO.Utilities.Helper
             try
             {
                 // 透由影片檔GPS座標抓取google api response
-                string google_url = string.Format("https://www.google.cn/maps/api/geocode/json?latlng={0},{1}&sensor=false&key=YOUR_GOOGLE_API_KEY", data.Latitude.Value.ToString(), data.Longitude.Value.ToString());
+                string google_url = string.Format(GeocodeUrl, data.Latitude.Value.ToString(), data.Longitude.Value.ToString());
                 WebRequest google_wReq = WebRequest.Create(google_url);
                 google_wReq.Credentials = CredentialCache.DefaultCredentials;
                 HttpWebResponse google_resp = (HttpWebResponse)google_wReq.GetResponse();
