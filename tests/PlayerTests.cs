@@ -67,7 +67,7 @@ namespace ZALTELIO.Tests
         }
 
         [Fact]
-        public void NowSpeedAnnouncesTheDigitImages()
+        public void NowSpeedAnnouncesTheDigitImagesAndTheGauge()
         {
             var model = new PlayerModel();
             var names = new List<string>();
@@ -75,7 +75,7 @@ namespace ZALTELIO.Tests
 
             model.NowSpeed = 88;
 
-            Assert.Equal(new[] { "NowSpeed", "NowSpeedImagePath0", "NowSpeedImagePath1", "NowSpeedImagePath2" }, names);
+            Assert.Equal(new[] { "NowSpeed", "NowSpeedImagePath0", "NowSpeedImagePath1", "NowSpeedImagePath2", "SpeedometerPath" }, names);
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace ZALTELIO.Player.ViewModel
                 OnPropertyChanged("NowSpeedImagePath0");
                 OnPropertyChanged("NowSpeedImagePath1");
                 OnPropertyChanged("NowSpeedImagePath2");
+                OnPropertyChanged("SpeedometerPath");
             }
         }
       
