@@ -73,6 +73,12 @@ namespace ZALTELIO.Tests
         }
 
         [Fact]
+        public void ToGPRMCReadsTheSpeedAsUnsigned()
+        {
+            Assert.Equal(4000m, GPRMCHelper.ToGPRMC(TrackFile.Fix(1, 'A', 0, 0, 40000).Take(24).ToList()).Speed);
+        }
+
+        [Fact]
         public void CheckGPSDataCopiesTheLastValidPositionIntoVoidFixes()
         {
             var fixes = new List<GPRMC> { new GPRMC(), new GPRMC { IsValid = true, Latitude = 1, North = true }, new GPRMC(), new GPRMC { IsValid = true, Latitude = -3 }, new GPRMC() };
@@ -99,6 +105,7 @@ namespace ZALTELIO.Tests
         public void CoordinateTextIsDegreesMinutesAndSeconds()
         {
             Assert.Equal("12°30'45.00\"", 12.5125m.ToCoordinateToString());
+            Assert.Equal(new[] { "-12°30'45.00\"", "-0°30'0.00\"" }, new[] { (-12.5125m).ToCoordinateToString(), (-0.5m).ToCoordinateToString() });
             Assert.Equal("00°00'00.00\"", 1e12m.ToCoordinateToString());
         }
 

@@ -5,9 +5,9 @@ namespace ZALTELIO.Utilities.Extension
 {
     public static class BigEndianExtension
     {
-        public static short ToUShout(this byte[] bytes, int index)
+        public static ushort ToUShout(this byte[] bytes, int index)
         {
-            return BitConverter.ToInt16(bytes.Skip(index).Take(2).Reverse().ToArray(), 0);
+            return BitConverter.ToUInt16(bytes.Skip(index).Take(2).Reverse().ToArray(), 0);
         }
 
         public static short ToShout(this byte[] bytes, int index)

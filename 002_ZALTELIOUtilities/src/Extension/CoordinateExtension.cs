@@ -1,3 +1,5 @@
+using System;
+
 namespace ZALTELIO.Utilities.Extension
 {
     public static class CoordinateExtension
@@ -10,9 +12,10 @@ namespace ZALTELIO.Utilities.Extension
             {
                 decimal num = latitude / decimal.One;
                 // Example: 12.5125 gives 30.75 minutes and 45.00 seconds, so 12°30'45.00".
-                decimal num2 = num % decimal.One * 60m;
+                // A negative value keeps its sign on the degrees alone: -0.5 gives -0°30'0.00".
+                decimal num2 = Math.Abs(num) % decimal.One * 60m;
                 decimal num3 = num2 % decimal.One * 60m;
-                format = string.Format(format, (int)num, (int)num2, num3.ToString("#0.00"));
+                format = string.Format(format, (num < 0 ? "-" : "") + Math.Abs((int)num), (int)num2, num3.ToString("#0.00"));
             }
             catch
             {
