@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 using ZALTELIO.Utilities.Enum;
@@ -32,6 +33,7 @@ namespace ZALTELIO.Tests
             Assert.Equal(new[] { 1m, -0.5m }, data.GSensors.Select(it => it.X));
             Assert.Equal(new[] { -0.5m, 0.25m }, new[] { data.GSensors[0].Y, data.GSensors[0].Z });
             Assert.Same(data, ParserHelper.Excute(path));
+            new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
 
         [Theory]
@@ -42,6 +44,20 @@ namespace ZALTELIO.Tests
             var path = TrackFile.Indexed(model, TrackFile.Box(64, TrackFile.Fix(1, 'A', 48856600, 2352200, 100)), TrackFile.Box(64, TrackFile.Fix(2, 'A', 48856600, 2352200, 100)));
 
             Assert.Equal(seconds, ParserHelper.Excute(path).GPRMCs.Select(it => it.UTC.Second));
+        }
+
+        [Theory]
+        [InlineData("ZALTELIO-IX")]
+        [InlineData("ZALTELIO-CX")]
+        public void AFormatBOrCFileWithNoGpsBoxGivesNoFixes(string model)
+        {
+            var box = TrackFile.Box(64, TrackFile.Fix(1, 'A', 48856600, 2352200, 100));
+            var path = TrackFile.Indexed(model, box, box);
+            var file = File.ReadAllBytes(path);
+            file[8196] = 0;
+            File.WriteAllBytes(path, file);
+
+            Assert.Empty(ParserHelper.Excute(path).GPRMCs);
         }
 
         [Fact]

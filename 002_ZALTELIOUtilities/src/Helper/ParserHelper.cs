@@ -120,26 +120,30 @@ namespace ZALTELIO.Utilities.Helper
                     if (total_sum_gps != -1) { total_sum_gps = Math.Max(i - 528384, 0) + total_sum_gps; i = 0; }
                 }
 
-                bReader.BaseStream.Position = total_sum_gps - 4;
-                byte[] gps_header = bReader.ReadBytes(16);
-                gps_count = gps_header[12] / 16 * 268435456 + gps_header[12] % 16 * 16777216 + gps_header[13] / 16 * 1048576 + gps_header[13] % 16 * 65536 + gps_header[14] / 16 * 4096 + gps_header[14] % 16 * 256 + gps_header[15] / 16 * 16 + gps_header[15] % 16;
-                bReader.BaseStream.Position = total_sum_gps - 4 + 16;
-                gps_count = ClampEntryCount(gps_count, bReader.BaseStream);
-                byte[] gps_content = bReader.ReadBytes(gps_count * 8);
-                gps_count = gps_content.Length / 8;
-                long[] array = new long[gps_count];
-                for (int j = 0; j < gps_count * 8; j = j + 8)
+                // A file with no "gps " box has no index, and so no fixes.
+                if (total_sum_gps != -1)
                 {
-                    array[j / 8] = gps_content[j] / 16 * 268435456 + gps_content[j] % 16 * 16777216 + gps_content[j + 1] / 16 * 1048576 + gps_content[j + 1] % 16 * 65536 + gps_content[j + 2] / 16 * 4096 + gps_content[j + 2] % 16 * 256 + gps_content[j + 3] / 16 * 16 + gps_content[j + 3] % 16;
+                    bReader.BaseStream.Position = total_sum_gps - 4;
+                    byte[] gps_header = bReader.ReadBytes(16);
+                    gps_count = gps_header[12] / 16 * 268435456 + gps_header[12] % 16 * 16777216 + gps_header[13] / 16 * 1048576 + gps_header[13] % 16 * 65536 + gps_header[14] / 16 * 4096 + gps_header[14] % 16 * 256 + gps_header[15] / 16 * 16 + gps_header[15] % 16;
+                    bReader.BaseStream.Position = total_sum_gps - 4 + 16;
+                    gps_count = ClampEntryCount(gps_count, bReader.BaseStream);
+                    byte[] gps_content = bReader.ReadBytes(gps_count * 8);
+                    gps_count = gps_content.Length / 8;
+                    long[] array = new long[gps_count];
+                    for (int j = 0; j < gps_count * 8; j = j + 8)
+                    {
+                        array[j / 8] = gps_content[j] / 16 * 268435456 + gps_content[j] % 16 * 16777216 + gps_content[j + 1] / 16 * 1048576 + gps_content[j + 1] % 16 * 65536 + gps_content[j + 2] / 16 * 4096 + gps_content[j + 2] % 16 * 256 + gps_content[j + 3] / 16 * 16 + gps_content[j + 3] % 16;
 
-                }
+                    }
 
-                foreach (var item in array.Where(it => it != 0))
-                {
-                    bReader.BaseStream.Position = item;
-                    var data_cntnt = bReader.ReadBytes(500);
+                    foreach (var item in array.Where(it => it != 0))
+                    {
+                        bReader.BaseStream.Position = item;
+                        var data_cntnt = bReader.ReadBytes(500);
 
-                    GetGPSData(ref data, data_cntnt, 4);
+                        GetGPSData(ref data, data_cntnt, 4);
+                    }
                 }
             }
             else if (formatC == true)
@@ -168,29 +172,35 @@ namespace ZALTELIO.Utilities.Helper
                     if (total_sum_gps != -1) { total_sum_gps = Math.Max(i - 528384, 0) + total_sum_gps; i = 0; }
                 }
 
-                bReader.BaseStream.Position = total_sum_gps - 4;
-                byte[] gps_header = bReader.ReadBytes(16);
-                gps_count = gps_header[12] / 16 * 268435456 + gps_header[12] % 16 * 16777216 + gps_header[13] / 16 * 1048576 + gps_header[13] % 16 * 65536 + gps_header[14] / 16 * 4096 + gps_header[14] % 16 * 256 + gps_header[15] / 16 * 16 + gps_header[15] % 16;
-                bReader.BaseStream.Position = total_sum_gps - 4 + 16;
-                gps_count = ClampEntryCount(gps_count, bReader.BaseStream);
-                byte[] gps_content = bReader.ReadBytes(gps_count * 8);
-                gps_count = gps_content.Length / 8;
-                long[] array = new long[gps_count];
-                for (int j = 0; j < gps_count * 8; j = j + 8)
+                // A file with no "gps " box has no index, and so no fixes.
+                if (total_sum_gps != -1)
                 {
-                    array[j / 8] = gps_content[j] / 16 * 268435456 + gps_content[j] % 16 * 16777216 + gps_content[j + 1] / 16 * 1048576 + gps_content[j + 1] % 16 * 65536 + gps_content[j + 2] / 16 * 4096 + gps_content[j + 2] % 16 * 256 + gps_content[j + 3] / 16 * 16 + gps_content[j + 3] % 16;
+                    bReader.BaseStream.Position = total_sum_gps - 4;
+                    byte[] gps_header = bReader.ReadBytes(16);
+                    gps_count = gps_header[12] / 16 * 268435456 + gps_header[12] % 16 * 16777216 + gps_header[13] / 16 * 1048576 + gps_header[13] % 16 * 65536 + gps_header[14] / 16 * 4096 + gps_header[14] % 16 * 256 + gps_header[15] / 16 * 16 + gps_header[15] % 16;
+                    bReader.BaseStream.Position = total_sum_gps - 4 + 16;
+                    gps_count = ClampEntryCount(gps_count, bReader.BaseStream);
+                    byte[] gps_content = bReader.ReadBytes(gps_count * 8);
+                    gps_count = gps_content.Length / 8;
+                    long[] array = new long[gps_count];
+                    for (int j = 0; j < gps_count * 8; j = j + 8)
+                    {
+                        array[j / 8] = gps_content[j] / 16 * 268435456 + gps_content[j] % 16 * 16777216 + gps_content[j + 1] / 16 * 1048576 + gps_content[j + 1] % 16 * 65536 + gps_content[j + 2] / 16 * 4096 + gps_content[j + 2] % 16 * 256 + gps_content[j + 3] / 16 * 16 + gps_content[j + 3] % 16;
 
-                }
+                    }
 
-                for (int i = 0; i < gps_count ; i++)
-                {
-                    bReader.BaseStream.Position = array[i];
-                    var data_cntnt = bReader.ReadBytes(500);
+                    for (int i = 0; i < gps_count ; i++)
+                    {
+                        bReader.BaseStream.Position = array[i];
+                        var data_cntnt = bReader.ReadBytes(500);
 
-                    GetGPSData(ref data, data_cntnt, 4);
+                        GetGPSData(ref data, data_cntnt, 4);
+                    }
                 }
             }
 
+
+            sReader.Close();
 
             _inChina = IsInChina(data.GPRMCs.Where(it => it.Latitude != null && it.Longitude != null).FirstOrDefault());
             if (_inChina)
