@@ -33,6 +33,7 @@ namespace ZALTELIO.Utilities.Helper
         public static int find_String_format_value;
         public static byte[] find_String_Register = new byte[12];
         public static byte[] find_String_Register_1 = new byte[6];
+        private static byte[] find_String_Input;
         #endregion fields
 
         #region methods
@@ -440,12 +441,19 @@ namespace ZALTELIO.Utilities.Helper
                 find_String_Register[4] = input[input.Length - 2];
                 find_String_Register[5] = input[input.Length - 1];
 
-                find_String_Register[6] = find_String_Register_1[0];
-                find_String_Register[7] = find_String_Register_1[1];
-                find_String_Register[8] = find_String_Register_1[2];
-                find_String_Register[9] = find_String_Register_1[3];
-                find_String_Register[10] = find_String_Register_1[4];
-                find_String_Register[11] = find_String_Register_1[5];
+                // A chunk is searched once for each format. The start of the chunk read before it
+                // is copied in at its first search only; after that find_String_Register_1 holds
+                // this chunk's own start.
+                if (input != find_String_Input)
+                {
+                    find_String_Input = input;
+                    find_String_Register[6] = find_String_Register_1[0];
+                    find_String_Register[7] = find_String_Register_1[1];
+                    find_String_Register[8] = find_String_Register_1[2];
+                    find_String_Register[9] = find_String_Register_1[3];
+                    find_String_Register[10] = find_String_Register_1[4];
+                    find_String_Register[11] = find_String_Register_1[5];
+                }
 
                 find_String_format_value = byteArrayIndexOf(find_String_Register, byte_match, 0);
 
