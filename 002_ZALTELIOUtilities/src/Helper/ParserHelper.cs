@@ -281,24 +281,26 @@ namespace ZALTELIO.Utilities.Helper
                 string google_url = string.Format(GeocodeUrl, data.Latitude.Value.ToString(), data.Longitude.Value.ToString());
                 WebRequest google_wReq = WebRequest.Create(google_url);
                 google_wReq.Credentials = CredentialCache.DefaultCredentials;
-                HttpWebResponse google_resp = (HttpWebResponse)google_wReq.GetResponse();
-                if (google_resp.StatusDescription == "OK")
+                using (HttpWebResponse google_resp = (HttpWebResponse)google_wReq.GetResponse())
                 {
-                    Stream google_dataStream = google_resp.GetResponseStream();
-                    StreamReader google_reader = new StreamReader(google_dataStream);
-                    var responseFromServer = google_reader.ReadToEnd();
-
-                    var serializer = JsonConvert.DeserializeObject<RootObject>(responseFromServer);
-
-                    if (serializer.status == "OK")
+                    if (google_resp.StatusDescription == "OK")
                     {
-                        isInChinaTF = serializer.results.Last().address_components.Any(it => it.short_name.Contains("CN"));
-                    }
+                        Stream google_dataStream = google_resp.GetResponseStream();
+                        StreamReader google_reader = new StreamReader(google_dataStream);
+                        var responseFromServer = google_reader.ReadToEnd();
 
-                    google_reader.Close();
-                    google_dataStream.Close();
+                        var serializer = JsonConvert.DeserializeObject<RootObject>(responseFromServer);
+
+                        if (serializer.status == "OK")
+                        {
+                            isInChinaTF = serializer.results.Last().address_components.Any(it => it.short_name.Contains("CN"));
+                        }
+
+                        google_reader.Close();
+                        google_dataStream.Close();
+                    }
+                    google_resp.Close();
                 }
-                google_resp.Close();
             }
             catch (Exception ex)
             {
