@@ -47,50 +47,48 @@ namespace ZALTELIO.Utilities.Helper
 
             formatA = formatB = formatC = false;
 
-            byte[] compareRule_format_A = Encoding.ASCII.GetBytes("freeGPS");
-            byte[] compareRule_format_B = Encoding.ASCII.GetBytes("TIO-IM");
-            byte[] compareRule_format_C = Encoding.ASCII.GetBytes("ZALTELIO-IX");
-            byte[] compareRule_format_D = Encoding.ASCII.GetBytes("ZALTELIO-CX");
-            List<string> GPRMCList = new List<string>();
+            byte[] compareRule_format_A = Encoding.ASCII.GetBytes("TIO-IM");
+            byte[] compareRule_format_B = Encoding.ASCII.GetBytes("ZALTELIO-IX");
+            byte[] compareRule_format_C = Encoding.ASCII.GetBytes("ZALTELIO-CX");
             StreamReader sReader = new StreamReader(filePath);
             BinaryReader bReader = new BinaryReader(sReader.BaseStream);
-            byte[] sqg = new byte[528384];
-            for (long i = bReader.BaseStream.Length; !(i < 0); i = i - 528384)
+            byte[] chunk = new byte[528384];
+            for (long i = bReader.BaseStream.Length; i >= 0; i = i - 528384)
             {
                 if (i - 528384 > 0)
                 {
                     bReader.BaseStream.Position = i - 528384;
-                    sqg = bReader.ReadBytes(528384);
+                    chunk = bReader.ReadBytes(528384);
                 }
                 else
                 {
                     bReader.BaseStream.Position = 0;
-                    sqg = bReader.ReadBytes(Convert.ToInt32(i));
+                    chunk = bReader.ReadBytes(Convert.ToInt32(i));
                     bReader.BaseStream.Position = 0;
                 }
 
                 // 讀取DAT檔格式
-                formatA_index = find_String_format(sqg, compareRule_format_B, 6);
+                formatA_index = find_String_format(chunk, compareRule_format_A, 6);
                 if (formatA_index != -1) { formatA = true; formatB = false; formatC = false; i = 0; }
-                formatB_index = find_String_format(sqg, compareRule_format_C, 6);
+                formatB_index = find_String_format(chunk, compareRule_format_B, 6);
                 if (formatB_index != -1) { formatA = false; formatB = true; formatC = false; i = 0; }
-                formatC_index = find_String_format(sqg, compareRule_format_D, 6);
+                formatC_index = find_String_format(chunk, compareRule_format_C, 6);
                 if (formatC_index != -1) { formatA = false; formatB = false; formatC = true; i = 0; }
             }
 
             // 依檔案格式不同解析data內容
             if (formatA == true)
             {
-                for (int i = 0; !(i > bReader.BaseStream.Length); i = i + 32768)
+                for (int i = 0; i <= bReader.BaseStream.Length; i = i + 32768)
                 {
                     bReader.BaseStream.Position = i;
-                    var data_cnttt = bReader.ReadBytes(500);
-                    string contentTTT = Encoding.Default.GetString(data_cnttt);
-                    if (contentTTT.Contains("freeGPS"))//判斷是否為gps資訊
+                    var block = bReader.ReadBytes(500);
+                    string block_text = Encoding.Default.GetString(block);
+                    if (block_text.Contains("freeGPS"))//判斷是否為gps資訊
                     {
                         if (i + 500 < bReader.BaseStream.Length)
                         {
-                            GetGPSData(ref data, data_cnttt, 4);
+                            GetGPSData(ref data, block, 4);
                         }
                     }
                 }
@@ -100,24 +98,23 @@ namespace ZALTELIO.Utilities.Helper
                 long total_sum_gps = 0;
                 int gps_count = 0;
                 byte[] FullBoxGPS = Encoding.ASCII.GetBytes("gps ");
-                byte[] ver_and_flags = new byte[] { 0, 0, 128, 0 };
 
-                for (long i = bReader.BaseStream.Length; !(i < 0); i = i - 528384)
+                for (long i = bReader.BaseStream.Length; i >= 0; i = i - 528384)
                 {
                     if (i - 528384 > 0)
                     {
                         bReader.BaseStream.Position = i - 528384;
-                        sqg = bReader.ReadBytes(528384);
+                        chunk = bReader.ReadBytes(528384);
                     }
                     else
                     {
                         bReader.BaseStream.Position = 0;
-                        sqg = bReader.ReadBytes(Convert.ToInt32(i));
+                        chunk = bReader.ReadBytes(Convert.ToInt32(i));
                         bReader.BaseStream.Position = 0;
                     }
 
                     // 讀取DAT檔格式
-                    total_sum_gps = byteArrayIndexOf_Long(sqg, FullBoxGPS, 0);
+                    total_sum_gps = byteArrayIndexOf_Long(chunk, FullBoxGPS, 0);
                     if (total_sum_gps != -1) { total_sum_gps = Math.Max(i - 528384, 0) + total_sum_gps; i = 0; }
                 }
 
@@ -141,9 +138,9 @@ namespace ZALTELIO.Utilities.Helper
                     foreach (var item in array.Where(it => it != 0))
                     {
                         bReader.BaseStream.Position = item;
-                        var data_cntnt = bReader.ReadBytes(500);
+                        var block = bReader.ReadBytes(500);
 
-                        GetGPSData(ref data, data_cntnt, 4);
+                        GetGPSData(ref data, block, 4);
                     }
                 }
             }
@@ -152,24 +149,23 @@ namespace ZALTELIO.Utilities.Helper
                 long total_sum_gps = 0;
                 int gps_count = 0;
                 byte[] FullBoxGPS = Encoding.ASCII.GetBytes("gps ");
-                byte[] ver_and_flags = new byte[] { 0, 0, 128, 0 };
 
-                for (long i = bReader.BaseStream.Length; !(i < 0); i = i - 528384)
+                for (long i = bReader.BaseStream.Length; i >= 0; i = i - 528384)
                 {
                     if (i - 528384 > 0)
                     {
                         bReader.BaseStream.Position = i - 528384;
-                        sqg = bReader.ReadBytes(528384);
+                        chunk = bReader.ReadBytes(528384);
                     }
                     else
                     {
                         bReader.BaseStream.Position = 0;
-                        sqg = bReader.ReadBytes(Convert.ToInt32(i));
+                        chunk = bReader.ReadBytes(Convert.ToInt32(i));
                         bReader.BaseStream.Position = 0;
                     }
 
                     // 讀取DAT檔格式
-                    total_sum_gps = byteArrayIndexOf_Long(sqg, FullBoxGPS, 0);
+                    total_sum_gps = byteArrayIndexOf_Long(chunk, FullBoxGPS, 0);
                     if (total_sum_gps != -1) { total_sum_gps = Math.Max(i - 528384, 0) + total_sum_gps; i = 0; }
                 }
 
@@ -193,9 +189,9 @@ namespace ZALTELIO.Utilities.Helper
                     for (int i = 0; i < gps_count ; i++)
                     {
                         bReader.BaseStream.Position = array[i];
-                        var data_cntnt = bReader.ReadBytes(500);
+                        var block = bReader.ReadBytes(500);
 
-                        GetGPSData(ref data, data_cntnt, 4);
+                        GetGPSData(ref data, block, 4);
                     }
                 }
             }
@@ -229,20 +225,19 @@ namespace ZALTELIO.Utilities.Helper
         public static VideoData ParseGPSData(ref VideoData data, byte[] buffer, int locate)
         {
             List<GPRMC> GPRMCs = new List<GPRMC>();
-            List<GPRMC> GPRMCs_2 = new List<GPRMC>();
             for (int i = 0; i < 10; i++)
             {
                 var gPRMC = GPRMCHelper.ToGPRMC(buffer.Skip(locate + 44 + i * 32).Take(24).ToList());
                 if (gPRMC != null)
-                    GPRMCs_2.Add(gPRMC);
+                    GPRMCs.Add(gPRMC);
             }
-            data.GPRMCs.AddRange(GPRMCs_2.OrderBy(it => it.UTC));
+            data.GPRMCs.AddRange(GPRMCs.OrderBy(it => it.UTC));
 
             var gSensor = new GSensor
             {
-                X = (decimal)(sbyte)buffer[locate + 44 + 320] / 64m,
-                Y = (decimal)(sbyte)buffer[locate + 44 + 320 + 4] / 64m,
-                Z = (decimal)(sbyte)buffer[locate + 44 + 320 + 8] / 64m
+                X = (sbyte)buffer[locate + 44 + 320] / 64m,
+                Y = (sbyte)buffer[locate + 44 + 320 + 4] / 64m,
+                Z = (sbyte)buffer[locate + 44 + 320 + 8] / 64m
             };
             data.GSensors.Add(gSensor);
 
@@ -289,11 +284,11 @@ namespace ZALTELIO.Utilities.Helper
                         StreamReader google_reader = new StreamReader(google_dataStream);
                         var responseFromServer = google_reader.ReadToEnd();
 
-                        var serializer = JsonConvert.DeserializeObject<RootObject>(responseFromServer);
+                        var geocode = JsonConvert.DeserializeObject<RootObject>(responseFromServer);
 
-                        if (serializer.status == "OK")
+                        if (geocode.status == "OK")
                         {
-                            isInChinaTF = serializer.results.Last().address_components.Any(it => it.short_name.Contains("CN"));
+                            isInChinaTF = geocode.results.Last().address_components.Any(it => it.short_name.Contains("CN"));
                         }
 
                         google_reader.Close();
@@ -412,7 +407,6 @@ namespace ZALTELIO.Utilities.Helper
 
         public static VideoData ParseGPSData_formatB(ref VideoData data, byte[] buffer, int locate)
         {
-            List<GPRMC> GPRMCs = new List<GPRMC>();
             for (int i = 0; i < 10; i++)
             {
                 var gPRMC = GPRMCHelper.ToGPRMC(buffer.Skip(locate + 44 + i * 32).Take(24).ToList());
@@ -422,9 +416,9 @@ namespace ZALTELIO.Utilities.Helper
 
             var gSensor = new GSensor
             {
-                X = (decimal)(sbyte)buffer[locate + 44 + 320] / 64m,
-                Y = (decimal)(sbyte)buffer[locate + 44 + 320 + 4] / 64m,
-                Z = (decimal)(sbyte)buffer[locate + 44 + 320 + 8] / 64m
+                X = (sbyte)buffer[locate + 44 + 320] / 64m,
+                Y = (sbyte)buffer[locate + 44 + 320 + 4] / 64m,
+                Z = (sbyte)buffer[locate + 44 + 320 + 8] / 64m
             };
             data.GSensors.Add(gSensor);
 
