@@ -16,13 +16,13 @@ namespace ZALTELIO.Tests
     public class ParserHelperTests
     {
         [Fact]
-        public void ExcuteReadsFormatAFixesInTimeOrderAndTheGSensorOnce()
+        public void ExecuteReadsFormatAFixesInTimeOrderAndTheGSensorOnce()
         {
             var path = TrackFile.FormatA(
                 TrackFile.Box(64, TrackFile.Fix(3, 'A', -12512500, -1000000, 450), TrackFile.Fix(1, 'V', 0, 0, 0), new byte[32], TrackFile.Fix(2, 'A', 48856600, 2352200, 1234)),
                 TrackFile.Box(-32, TrackFile.Fix(4, 'A', 48856600, 2352200, 0)));
 
-            var data = ParserHelper.Excute(path);
+            var data = ParserHelper.Execute(path);
 
             Assert.Equal(new[] { 1, 2, 3, 4 }, data.GPRMCs.Select(it => it.UTC.Second));
             Assert.Equal(new[] { false, true, true, true }, data.GPRMCs.Select(it => it.IsValid));
@@ -32,18 +32,18 @@ namespace ZALTELIO.Tests
             Assert.Equal(45m, fix.Speed);
             Assert.Equal(new[] { 1m, -0.5m }, data.GSensors.Select(it => it.X));
             Assert.Equal(new[] { -0.5m, 0.25m }, new[] { data.GSensors[0].Y, data.GSensors[0].Z });
-            Assert.Same(data, ParserHelper.Excute(path));
+            Assert.Same(data, ParserHelper.Execute(path));
             new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
 
         [Theory]
         [InlineData("ZALTELIO-IX", new[] { 2 })]
         [InlineData("ZALTELIO-CX", new[] { 1, 2 })]
-        public void ExcuteFollowsTheGpsIndexAndOnlyFormatCReadsOffsetZero(string model, int[] seconds)
+        public void ExecuteFollowsTheGpsIndexAndOnlyFormatCReadsOffsetZero(string model, int[] seconds)
         {
             var path = TrackFile.Indexed(model, TrackFile.Box(64, TrackFile.Fix(1, 'A', 48856600, 2352200, 100)), TrackFile.Box(64, TrackFile.Fix(2, 'A', 48856600, 2352200, 100)));
 
-            Assert.Equal(seconds, ParserHelper.Excute(path).GPRMCs.Select(it => it.UTC.Second));
+            Assert.Equal(seconds, ParserHelper.Execute(path).GPRMCs.Select(it => it.UTC.Second));
         }
 
         [Theory]
@@ -57,22 +57,22 @@ namespace ZALTELIO.Tests
             file[8196] = 0;
             File.WriteAllBytes(path, file);
 
-            Assert.Empty(ParserHelper.Excute(path).GPRMCs);
+            Assert.Empty(ParserHelper.Execute(path).GPRMCs);
         }
 
         [Fact]
         public void AFileWithNoModelStringReadAfterAFormatBFileGivesNoFixes()
         {
             var box = TrackFile.Box(64, TrackFile.Fix(1, 'A', 48856600, 2352200, 100));
-            Assert.NotEmpty(ParserHelper.Excute(TrackFile.Indexed("ZALTELIO-IX", box, box)).GPRMCs);
+            Assert.NotEmpty(ParserHelper.Execute(TrackFile.Indexed("ZALTELIO-IX", box, box)).GPRMCs);
 
-            Assert.Empty(ParserHelper.Excute(TrackFile.Indexed("", box, box)).GPRMCs);
+            Assert.Empty(ParserHelper.Execute(TrackFile.Indexed("", box, box)).GPRMCs);
         }
 
         [Fact]
-        public void ExcuteShiftsATrackRecordedInChinaToGCJ02()
+        public void ExecuteShiftsATrackRecordedInChinaToGCJ02()
         {
-            var fix = ParserHelper.Excute(TrackFile.FormatA(TrackFile.Box(64, TrackFile.Fix(1, 'A', 39908700, 116397500, 100)))).GPRMCs[0];
+            var fix = ParserHelper.Execute(TrackFile.FormatA(TrackFile.Box(64, TrackFile.Fix(1, 'A', 39908700, 116397500, 100)))).GPRMCs[0];
 
             Assert.Equal(39.910103m, Math.Round(fix.Latitude.Value, 6));
             Assert.Equal(116.403744m, Math.Round(fix.Longitude.Value, 6));

@@ -38,7 +38,7 @@ namespace ZALTELIO.Utilities.Helper
 
         #region methods
 
-        public static VideoData Excute(string filePath)
+        public static VideoData Execute(string filePath)
         {
             var data = new VideoData();
 

@@ -39,7 +39,7 @@ namespace ZALTELIO
             var playing = model.VideoItemList[0];
             playing.IsPlaying = true;
 
-            var data = ParserHelper.Excute(front);
+            var data = ParserHelper.Execute(front);
             var unit = SettingHelper.GetSettingSpeedUnit();
             model.SpeedUnitIsKM = unit == 1m;
             foreach (var gprmc in data.GPRMCs)
