@@ -5,12 +5,12 @@ namespace ZALTELIO.Utilities.Extension
 {
     public static class BigEndianExtension
     {
-        public static ushort ToUShout(this byte[] bytes, int index)
+        public static ushort ToUShort(this byte[] bytes, int index)
         {
             return BitConverter.ToUInt16(bytes.Skip(index).Take(2).Reverse().ToArray(), 0);
         }
 
-        public static short ToShout(this byte[] bytes, int index)
+        public static short ToShort(this byte[] bytes, int index)
         {
             return (short)((bytes[index] << 8) | bytes[index + 1]);
         }

@@ -36,8 +36,8 @@ namespace ZALTELIO.Utilities.Helper
                 IsValid = bytes[6] == 'A',
                 North = bytes[7] == 'N',
                 East = bytes[8] == 'E',
-                Speed = bytes.ToUShout(18) / 10m,
-                Course = bytes.ToShout(20) / 10m
+                Speed = bytes.ToUShort(18) / 10m,
+                Course = bytes.ToShort(20) / 10m
             };
             if (gprmc.IsValid)
             {
