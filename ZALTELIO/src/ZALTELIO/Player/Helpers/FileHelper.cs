@@ -7,7 +7,7 @@ namespace ZALTELIO.Player.Helpers
     class FileHelper
     {
         private const int FolderCount = 4;
-        private const int xPosCount = 3;
+        private const int ZPosCount = 3;
 
         /// <summary>
         /// Tries 4 × 3 candidate names; a later match overwrites an earlier one, and an empty
@@ -27,7 +27,7 @@ namespace ZALTELIO.Player.Helpers
                 var removeXPos = names[4];
 
                 // 循環 4 (FOLDER Number) X 3（Pos z Number, ex: 000N different height) 次檢查有無 Back file
-                for (int j = 0; j < xPosCount; j++)
+                for (int j = 0; j < ZPosCount; j++)
                 {
                     var backFile = combineBackName(names, i, j);
 
@@ -41,16 +41,16 @@ namespace ZALTELIO.Player.Helpers
             return backVideo;
         }
 
-        private string combineBackName(string[] list, int no, int odd)
+        private string combineBackName(string[] list, int folder, int zPos)
         {
             try
             {
-                int intOfRemoveXPos = Convert.ToInt32(list[2]) + no;
+                int intOfFolder = Convert.ToInt32(list[2]) + folder;
                             
-                int intOfZPos = Convert.ToInt32(list[3]) + odd;
+                int intOfZPos = Convert.ToInt32(list[3]) + zPos;
 
                 // 20150625150016_B_000008_000R.mp4
-                string backFileName = string.Format("{0}_{1}_{2}_{3}{4}R.{5}", list[0], list[1], intOfRemoveXPos.ToString("D6"), intOfZPos.ToString("D3"), list[4], list[5]);
+                string backFileName = string.Format("{0}_{1}_{2}_{3}{4}R.{5}", list[0], list[1], intOfFolder.ToString("D6"), intOfZPos.ToString("D3"), list[4], list[5]);
 
                 if (File.Exists(backFileName))
                 {
