@@ -42,7 +42,6 @@ namespace ZALTELIO.Player.Extensions
         {
             try
             {
-                var now = control.Time;
                 // While the time is unchanged since the last call, each call adds 10 ms, e.g.
                 // 5000, 5010, 5020; this state is shared by all controls.
                 if (control.Time != lastControlTime)
