@@ -128,14 +128,14 @@ namespace ZALTELIO.Utilities.Helper
                     gps_count = ClampEntryCount(gps_count, bReader.BaseStream);
                     byte[] gps_content = bReader.ReadBytes(gps_count * 8);
                     gps_count = gps_content.Length / 8;
-                    long[] array = new long[gps_count];
+                    long[] gps_positions = new long[gps_count];
                     for (int j = 0; j < gps_count * 8; j = j + 8)
                     {
-                        array[j / 8] = gps_content[j] / 16 * 268435456 + gps_content[j] % 16 * 16777216 + gps_content[j + 1] / 16 * 1048576 + gps_content[j + 1] % 16 * 65536 + gps_content[j + 2] / 16 * 4096 + gps_content[j + 2] % 16 * 256 + gps_content[j + 3] / 16 * 16 + gps_content[j + 3] % 16;
+                        gps_positions[j / 8] = gps_content[j] / 16 * 268435456 + gps_content[j] % 16 * 16777216 + gps_content[j + 1] / 16 * 1048576 + gps_content[j + 1] % 16 * 65536 + gps_content[j + 2] / 16 * 4096 + gps_content[j + 2] % 16 * 256 + gps_content[j + 3] / 16 * 16 + gps_content[j + 3] % 16;
 
                     }
 
-                    foreach (var item in array.Where(it => it != 0))
+                    foreach (var item in gps_positions.Where(it => it != 0))
                     {
                         bReader.BaseStream.Position = item;
                         var block = bReader.ReadBytes(500);
@@ -179,16 +179,16 @@ namespace ZALTELIO.Utilities.Helper
                     gps_count = ClampEntryCount(gps_count, bReader.BaseStream);
                     byte[] gps_content = bReader.ReadBytes(gps_count * 8);
                     gps_count = gps_content.Length / 8;
-                    long[] array = new long[gps_count];
+                    long[] gps_positions = new long[gps_count];
                     for (int j = 0; j < gps_count * 8; j = j + 8)
                     {
-                        array[j / 8] = gps_content[j] / 16 * 268435456 + gps_content[j] % 16 * 16777216 + gps_content[j + 1] / 16 * 1048576 + gps_content[j + 1] % 16 * 65536 + gps_content[j + 2] / 16 * 4096 + gps_content[j + 2] % 16 * 256 + gps_content[j + 3] / 16 * 16 + gps_content[j + 3] % 16;
+                        gps_positions[j / 8] = gps_content[j] / 16 * 268435456 + gps_content[j] % 16 * 16777216 + gps_content[j + 1] / 16 * 1048576 + gps_content[j + 1] % 16 * 65536 + gps_content[j + 2] / 16 * 4096 + gps_content[j + 2] % 16 * 256 + gps_content[j + 3] / 16 * 16 + gps_content[j + 3] % 16;
 
                     }
 
                     for (int i = 0; i < gps_count ; i++)
                     {
-                        bReader.BaseStream.Position = array[i];
+                        bReader.BaseStream.Position = gps_positions[i];
                         var block = bReader.ReadBytes(500);
 
                         GetGPSData(ref data, block, 4);
@@ -381,7 +381,7 @@ namespace ZALTELIO.Utilities.Helper
             available = Math.Min(available, int.MaxValue / 8);
             if (count < 0)
                 return 0;
-            return (int)Math.Min((long)count, available);
+            return (int)Math.Min(count, available);
         }
 
         private static void Write_TXT(string GPSdata)
