@@ -168,7 +168,7 @@ namespace ZALTELIO.Player.ViewModel
                     return string.Format("images/speed-num-{0}.png", _NowSpeed.ToString()[0]);
                 }
                 else
-                    return string.Format("");
+                    return string.Empty;
             }
         }
 
@@ -182,7 +182,7 @@ namespace ZALTELIO.Player.ViewModel
                     return string.Format("images/speed-num-{0}.png", _NowSpeed.ToString()[0]);
                 }
                 else
-                    return string.Format("");
+                    return string.Empty;
             }
         }
 
